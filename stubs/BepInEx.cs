@@ -1,0 +1,35 @@
+// Stand-in for the BepInEx loader's types that the plugin uses; no registry serves the loader.
+using System;
+using UnityEngine;
+
+namespace BepInEx
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class BepInPlugin : Attribute
+    {
+        public BepInPlugin(string guid, string name, string version)
+        {
+        }
+    }
+
+    public abstract class BaseUnityPlugin : MonoBehaviour
+    {
+        protected Logging.ManualLogSource Logger { get; } = new Logging.ManualLogSource();
+    }
+}
+
+namespace BepInEx.Logging
+{
+    public sealed class ManualLogSource
+    {
+        public void LogInfo(object data)
+        {
+            Console.WriteLine("[Info] " + data);
+        }
+
+        public void LogError(object data)
+        {
+            Console.WriteLine("[Error] " + data);
+        }
+    }
+}
