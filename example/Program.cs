@@ -13,12 +13,15 @@ namespace Example
             LoadPlugin();
             ItemDrop wood = Item("Wood");
             ItemDrop iron = Item("Iron");
-            Piece prefab = NewPiece("piece_stonecutter", Requirement(wood, 10), Requirement(iron, 2));
+            Piece.Requirement[] recipe = { Requirement(wood, 10), Requirement(iron, 2) };
+            Piece prefab = NewPiece("piece_stonecutter", recipe);
             ZNetScene scene = OpenScene(wood, iron, Item("Bronze"), prefab);
             Console.WriteLine("Prefab recipe: " + Recipe(prefab));
-            Console.WriteLine("Placed recipe: " + Recipe(Place(wood, iron)));
+            Console.WriteLine(
+                "Placed recipe: " + Recipe(Place("piece_stonecutter(Clone)", recipe)));
             scene.gameObject.SendMessage("OnDestroy");
-            Console.WriteLine("After scene close: " + Recipe(Place(wood, iron)));
+            Console.WriteLine(
+                "After scene close: " + Recipe(Place("piece_stonecutter(Clone)", recipe)));
         }
 
         public static void LoadPlugin()
@@ -45,8 +48,9 @@ namespace Example
             return piece;
         }
 
-        public static Piece Wake(Piece piece)
+        public static Piece Place(string name, params Piece.Requirement[] resources)
         {
+            Piece piece = NewPiece(name, resources);
             piece.gameObject.SendMessage("Awake");
             return piece;
         }
@@ -57,11 +61,6 @@ namespace Example
             scene.m_prefabs.AddRange(prefabs.Select(prefab => prefab.gameObject));
             scene.gameObject.SendMessage("Awake");
             return scene;
-        }
-
-        private static Piece Place(ItemDrop wood, ItemDrop iron)
-        {
-            return Wake(NewPiece("piece_stonecutter(Clone)", Requirement(wood, 10), Requirement(iron, 2)));
         }
 
         private static string Recipe(Piece piece)

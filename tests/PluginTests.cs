@@ -89,7 +89,7 @@ namespace Tests
 
         private static ItemDrop PlaceWithIron(string pieceName)
         {
-            return Wake(NewPiece(pieceName, Requirement(iron, 2))).m_resources[0].m_resItem;
+            return Place(pieceName, Requirement(iron, 2)).m_resources[0].m_resItem;
         }
     }
 }
